@@ -1,0 +1,10 @@
+using System;
+using Kernel.Utils;
+using Kernel.Data;
+using Kernel.Description;
+
+namespace Kernel
+{
+    /// <summary> Event delegat for onFindAttribute. </summary>
+    public delegate void OnFindAttribute(System.Attribute aAttr, Type aClass);
+}
