@@ -1,5 +1,4 @@
 using System;
-using Kernel.Utils;
 using Kernel.Data;
 using Kernel.Description;
 

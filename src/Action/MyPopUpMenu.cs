@@ -5,7 +5,6 @@ using Kernel.Description;
 using System.Collections.Generic;
 using Kernel.Data;
 using Kernel.Action;
-using Core.Report;
 
 namespace Kernel.Action
 {

@@ -1,6 +1,4 @@
-using Kernel.Utils;
 using Kernel.Description;
-using Kernel.Edit.Controls;
 
 namespace Kernel.Data
 {

@@ -120,7 +120,7 @@ namespace Kernel.Data
 			base.Undo();
             Object.InternalSetValue(Desciptor.vlIndex, OldValue);
 
-			if (Object.Descriptor.SortType != SortTypes.UnSorted && Desciptor == Object.Descriptor.SortAttribute)
+			if (Object.Descriptor.SortType != eSortType.None && Desciptor == Object.Descriptor.SortAttribute)
 				Object.SetPosition(objectIndex);
 
 			Object.OnUndoValueChange(Desciptor);

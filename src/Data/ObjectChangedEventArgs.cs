@@ -3,7 +3,6 @@ using Kernel.Description;
 
 namespace Kernel.Data
 {
-  public delegate void ObjectChangedEventHandler(object sender, ObjectChangedEventArgs e);
   public sealed class ObjectChangedEventArgs : EventArgs
   {
     public ObjectChangedEventArgs(DMObject aObject, Kernel.Description.Attribute aAttribute)

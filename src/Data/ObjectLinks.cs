@@ -1,7 +1,5 @@
 using System;
 using Kernel.Description;
-using Kernel.Edit.Controls;
-using Kernel.Edit.Interfaces;
 
 namespace Kernel.Data
 {

@@ -20,7 +20,7 @@ namespace Kernel.Data
 		public static void Check(DMObject aObject, string aCode)
 		{
 			Kernel.Description.RelationShip r = aObject.Descriptor.GetRS(aCode);
-			if (r.Entity_2 == aObject.Descriptor && r.RoleType == Description.eRoleType.Child && aObject.GetLink(r).Object == null)
+			if (r.Entity_2 == aObject.Descriptor && r.RoleType == Description.eRoleType.Link && aObject.GetLink(r).Object == null)
 				throw new ObjectRSNotSpecifiedException(aObject, r.Code);
 			if (r.Entity_1 == aObject.Descriptor && r.RoleType == Description.eRoleType.Owner && aObject.Childs(r).First == null)
 				throw new ObjectRSNotSpecifiedException(aObject, r.Code);

@@ -3,7 +3,6 @@
 using System;
 using System.ComponentModel;
 using Kernel.Description;
-using Kernel.Utils;
 using Kernel.Data;
 
 #endregion Using directives

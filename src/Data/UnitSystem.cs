@@ -175,7 +175,7 @@ namespace Kernel.Data
 		/// </summary>
 		protected override void CopyComplite(DMObject aSource)
 		{
-			this.SetValue("Name", Data.Calculator.GetUniqueName(string.Format("{0} {{0}}", aSource.GetAsString("Name")), this.List, "Name"));
+			this.SetValue("Name", Calculator.GetUniqueName(string.Format("{0} {{0}}", aSource.GetAsString("Name")), this.List, "Name"));
 		}
 	}
 	/// <summary>

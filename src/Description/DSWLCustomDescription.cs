@@ -302,7 +302,7 @@ namespace Kernel.Description
 		{
 			Clear();
 			// загрузить описание по умолчанию
-			ReadFile(AppDomain.CurrentDomain.BaseDirectory + "DefaultDescription.xml", true);
+			ReadFile(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultDescription.xml"), true);
 			ReadFile(aFileName, false);
 		}
 	}

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
-using Kernel.Utils;
 using Kernel.Data;
-using Kernel.Edit.Controls;
 
 namespace Kernel.Description
 {

@@ -3,10 +3,7 @@ using System.ComponentModel;
 using System.Xml;
 using System.Reflection.Emit;
 using System.Reflection;
-using Kernel.Utils;
 using Kernel.Data;
-using Kernel.Edit.Controls;
-using Kernel.Edit.Interfaces;
 using Kernel.Description;
 
 namespace Kernel.Description

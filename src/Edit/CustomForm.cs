@@ -192,7 +192,7 @@ namespace Kernel.Edit
       {
         CustomHandler lHandler = GetHandler(lControl);
         if (lHandler is CustomFormHandler)
-          ((lHandler.Control as CustomForm).DataManager = DataManager);
+          (lHandler.Control as CustomForm).DataManager = DataManager;
 
         if (lHandler != null)
           lHandler.InitializeComponent();

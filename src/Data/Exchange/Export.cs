@@ -110,7 +110,7 @@ namespace Kernel.Data.Exchange
 			// Экспорт объектов, на которые ссылается экспортируемый объект
 			int x;
 			foreach(Kernel.Description.RelationShip R in aObject.Descriptor.inRS)
-				if (R.RoleType == Kernel.Description.eRoleType.Child && R.DataType == Kernel.Description.eDataType.DataSource && R.Column != String.Empty)
+				if (R.RoleType == Kernel.Description.eRoleType.Link && R.DataType == Kernel.Description.eDataType.DataSource && R.Column != String.Empty)
 				{
 					DMObject O = aObject.GetLink(R).Object;
 					if (O != null)
@@ -130,7 +130,7 @@ namespace Kernel.Data.Exchange
 					newObject.fValues[x]=aObject.fValues[x];
 			// сохраняем ссылки на RelationShip
 			foreach(Kernel.Description.RelationShip R in aObject.Descriptor.inRS)
-				if (R.RoleType == Kernel.Description.eRoleType.Child && R.DataType == Kernel.Description.eDataType.DataSource && R.Column != String.Empty)
+				if (R.RoleType == Kernel.Description.eRoleType.Link && R.DataType == Kernel.Description.eDataType.DataSource && R.Column != String.Empty)
 				{
 					DMObject O = aObject.GetLink(R).Object;
 					if (O != null)
@@ -162,7 +162,7 @@ namespace Kernel.Data.Exchange
 				{
 					DMObjectList L = aObject.Childs(R);
 					if (L.DataType == Description.eDataType.DataSource)
-						if (R.RelationType == Description.eRelationType.Identifying && R.MandForEnt1 || (R.DEOptions & Description.DEOptions.Mandatory) == Description.DEOptions.Mandatory)
+						if (R.RelationType == Description.eRelationType.OneToOne && R.MandForEnt1 || (R.DEOptions & Description.DEOptions.Mandatory) == Description.DEOptions.Mandatory)
 							foreach(DMObject O in L)
 								Execute(O);
 				}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Kernel.Collections;
 using Kernel.Data;
 using Kernel.Description;
 
@@ -59,7 +58,7 @@ namespace Kernel.Data.Exchange
 
 			//Прогоняем по всем ролевым связям                                               
 			foreach (Kernel.Description.RelationShip lRS in aFrom.Descriptor.inRS)
-				if ((lRS.RoleType == RelationRole.Parent) && (lRS.DataType == RelationDataType.Database))
+				if ((lRS.RoleType == eRoleType.Link) && (lRS.DataType == eDataType.DataSource))
 				{
 					if (lRS.Column != string.Empty)
 					{
@@ -102,7 +101,7 @@ namespace Kernel.Data.Exchange
 
 			//проверка ролевых связей
 			foreach (RelationShip lRs in aImported.Descriptor.inRS)
-				if (lRs.RoleType == RelationRole.Parent)
+				if (lRs.RoleType == eRoleType.Link)
 					if (lRs.PartOfKey)
 						if (((aImported.GetLink(lRs).ObjectID == -1) && (aExisting.GetLink(lRs).ObjectID != -1)) ||
 							((aImported.GetLink(lRs).ObjectID != -1) && (aExisting.GetLink(lRs).ObjectID == -1)))
@@ -126,7 +125,7 @@ namespace Kernel.Data.Exchange
 
 			//Ролевые связи
 			foreach (RelationShip lRs in aImported.Descriptor.inRS)
-				if ((lRs.RoleType == RelationRole.Parent) && (lRs.DataType == RelationDataType.Database))
+				if ((lRs.RoleType == eRoleType.Link) && (lRs.DataType == eDataType.DataSource))
 					if (!IsEqual(aImported, aExisting, lRs))
 						return false;
 
@@ -203,12 +202,12 @@ namespace Kernel.Data.Exchange
 					lResult.fValues[i] = aDataSource.fValues[i];
 			}
 			foreach (Kernel.Description.RelationShip lRShip in aDataSource.Descriptor.inRS)
-				if ((lRShip.RoleType == RelationRole.Parent) && (lRShip.DataType == RelationDataType.Database))
+				if ((lRShip.RoleType == eRoleType.Link) && (lRShip.DataType == eDataType.DataSource))
 					if ((lRShip.Column != string.Empty) && (aDataSource.GetLink(lRShip).Object != null))
 						lResult.GetLink(lRShip).
 							InternalSetObjectID(GetMatchedObject(aDataSource.GetLink(lRShip).Object).ID);
 			// Если список упорядоченный, то его нужно переупорядочить
-			if (aDataSource.Descriptor.SortType != SortType.AsDBMS && lResult.List.Count > 1)
+			if (aDataSource.Descriptor.SortType != eSortType.None && lResult.List.Count > 1)
 			{
 				lResult.List.fObjects.Remove(lResult);
 				Int32 lBeginIndex = lResult.List.fObjects.BinarySearch(lResult);
@@ -252,7 +251,7 @@ namespace Kernel.Data.Exchange
 						continue;
 					}
 					//ориентации на сверку. если список связи является однозначным.
-					if (lChallengersList.Descriptor.RelationType == RelationRole.Parent)
+					if (lChallengersList.Descriptor.RelationType == eRelationType.OneToOne)
 					{//Если объект еще не найден (в списке в неоднозначной связи всегда будет еще не найден)
 						//Сверяем с имеющимся однозначным.
 						if (lChallengersList.Count == 0)
