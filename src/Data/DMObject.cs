@@ -163,8 +163,6 @@ namespace Kernel.Data
 
         public void SetValue(Kernel.Description.Attribute aAttribute, object aValue, bool aSource)
         {
-            if (aAttribute.Entity != Descriptor)
-                throw new ObjectValueChangeException(this, aAttribute.Code, Resource.err_TryChangeClassAttr);
             if (aAttribute.Calculated)
                 throw new ObjectValueChangeException(this, aAttribute.Code, Resource.err_TryChangeCalcAttr);
             if (DataType == eDataType.Calculated && !List.Calculating)
