@@ -87,6 +87,8 @@ namespace SqliteDS
         {
             if (fReader.IsDBNull(aIndex))
                 return null;
+            if (aType == typeof(double))
+                return fReader.GetDouble(aIndex);
             object lValue = fReader.GetValue(aIndex);
             if (typeof(BinaryData).IsAssignableFrom(aType) || aType.IsInstanceOfType(lValue))
                 return lValue;

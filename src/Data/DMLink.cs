@@ -88,7 +88,7 @@ namespace Kernel.Data
             }
             foreach (RelationShip lOutRS in lRS.Entity_1.outRS)
             {
-              if (lOutRS.RoleType == eRoleType.Owner)
+              if (lOutRS.RoleType == eRoleType.Link)
               {
                 lOwnerObject = Owner.GetParent(lOutRS.Entity_2.Code);
                 if (lOwnerObject != null)
