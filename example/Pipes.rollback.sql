@@ -6,3 +6,4 @@ drop table if exists EX_DOMAIN_IN_US;
 drop table if exists EX_MATERIAL;
 drop table if exists EX_PIPE;
 drop table if exists EX_SECTION;
+drop table if exists EX_COATING;

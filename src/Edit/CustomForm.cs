@@ -343,7 +343,11 @@ namespace Kernel.Edit
 
         if (postProcessed)
         {
-          PostMessage(this.Handle.ToInt32(), WM_Refresh, 0, 0);
+          BeginInvoke((MethodInvoker)delegate
+            {
+              Message lMessage = Message.Create(Handle, WM_Refresh, IntPtr.Zero, IntPtr.Zero);
+              WndProc(ref lMessage);
+            });
           postProcessed = false;
         }
       }
