@@ -81,5 +81,33 @@ namespace Kernel.Tests
                 Assert.Null(EditorForEntity.GetEditor("Pipe"));
             }
         }
+
+        [Fact]
+        public void AListIsTheDataSourceOfAGrid()
+        {
+            using (TestDatabase lDatabase = new TestDatabase())
+            using (Form lHost = new Form())
+            {
+                DMObjectList lPipes = lDatabase.Manager.GetObjects("Pipes");
+                lDatabase.NewPipe("P1");
+                DataGridView lGrid = new DataGridView { Parent = lHost, DataSource = lPipes };
+                HandlerBindingSource lSource = new HandlerBindingSource { DataSource = lPipes };
+                DataGridView lBound = new DataGridView { Parent = lHost, DataSource = lSource };
+                lHost.Show();
+                Application.DoEvents();
+                foreach (DataGridView lView in new[] { lGrid, lBound })
+                {
+                    Assert.Equal(typeof(double), lView.Columns["Length"].ValueType);
+                    Assert.Equal("Steel", lView.Rows[0].Cells["Kind"].FormattedValue);
+                }
+                lGrid.Rows[0].Cells["Length"].Value = 5.0;
+                Assert.Equal(5.0, lPipes.First.GetValue("Length"));
+                Assert.ThrowsAny<Exception>(() => lGrid.Rows[0].Cells["Length"].Value = -1.0);
+                Assert.Equal(5.0, lPipes.First.GetValue("Length"));
+                object lNew = lSource.AddNew();
+                Assert.Same(lPipes.Last, lNew);
+                Assert.Equal(2, lPipes.Count);
+            }
+        }
     }
 }

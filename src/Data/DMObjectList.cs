@@ -642,7 +642,7 @@ namespace Kernel.Data
 
         #region Структура ListSource
 
-        public struct ListSource : IList
+        public struct ListSource : IList, ITypedList
         {
             public DMObjectList List;
 
@@ -742,6 +742,20 @@ namespace Kernel.Data
             public IEnumerator GetEnumerator()
             {
                 return List.fObjects.GetEnumerator();
+            }
+
+            #endregion
+
+            #region ITypedList Members
+
+            public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+            {
+                return List.GetItemProperties(listAccessors);
+            }
+
+            public string GetListName(PropertyDescriptor[] listAccessors)
+            {
+                return List.GetListName(listAccessors);
             }
 
             #endregion
