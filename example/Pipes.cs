@@ -19,19 +19,27 @@ namespace Example
         }
     }
 
-    /// <summary>The sections must fit into the pipe; a pipe too short is made as long as they are</summary>
+    /// <summary>
+    /// The sections must fit into the pipe (the rule takes a pipe or its list of sections); a pipe
+    /// too short is made as long as they are
+    /// </summary>
     [RealisationOf("SectionsFit")]
     public class SectionsFit : CustomBusinessRule
     {
+        private static Pipe GetPipe(object aDataSource)
+        {
+            return aDataSource as Pipe ?? (Pipe)((DMObjectList)aDataSource).Owner;
+        }
+
         public override bool Check(BusinessRule aBusinessRule, object aDataSource)
         {
-            Pipe lPipe = (Pipe)aDataSource;
+            Pipe lPipe = GetPipe(aDataSource);
             return (double)lPipe.GetValue("TotalLength", true) <= (double)lPipe.GetValue("Length", true);
         }
 
         public override string GetMessage(BusinessRule aBusinessRule, object aDataSource)
         {
-            return string.Format("The sections of {0} are longer than the pipe", aDataSource);
+            return string.Format("The sections of {0} are longer than the pipe", GetPipe(aDataSource));
         }
 
         public override bool CanCorrect(BusinessRule aBusinessRule, object aDataSource)
@@ -41,7 +49,7 @@ namespace Example
 
         public override void Correct(BusinessRule aBusinessRule, object aDataSource)
         {
-            Pipe lPipe = (Pipe)aDataSource;
+            Pipe lPipe = GetPipe(aDataSource);
             lPipe.SetValue(lPipe.Descriptor.Attributes["Length"], lPipe.GetValue("TotalLength", true), true);
         }
     }

@@ -11,8 +11,8 @@ namespace Kernel.Tests
     /// <summary>Job 16: the registry of actions, the built-in actions and the action dialog</summary>
     public class ActionTests
     {
-        [Action("Shorten and fail", "{5f0e3c1a-1111-4c1e-9d1e-000000000001}")]
-        public class ShortenAction : CustomAction
+        [Action("Rename and fail", "{5f0e3c1a-1111-4c1e-9d1e-000000000001}")]
+        public class RenameAction : CustomAction
         {
             public bool Fail;
 
@@ -23,7 +23,7 @@ namespace Kernel.Tests
 
             protected override bool InternalExecute(DataManager aDataManger, object aData)
             {
-                ((DMObject)aData).SetValue("Length", 1.0);
+                ((DMObject)aData).SetValue("Name", "Renamed");
                 if (Fail)
                     throw new ApplicationException("failed");
                 return false;
@@ -57,7 +57,7 @@ namespace Kernel.Tests
                 List<string> lNames = CustomAction.GetActions(lPipe).ConvertAll(a => a.Name);
                 Assert.Contains(Resource.DeleteObject, lNames);
                 Assert.Contains(Resource.CreateCopyOfObject, lNames);
-                Assert.Contains("Shorten and fail", lNames);
+                Assert.Contains("Rename and fail", lNames);
                 Assert.DoesNotContain(Resource.ClearList, lNames);
                 lNames = CustomAction.GetActions(lPipe.Childs("Pipe_Coating")).ConvertAll(a => a.Name);
                 Assert.Contains(Resource.ClearList, lNames);
@@ -78,12 +78,12 @@ namespace Kernel.Tests
                 Assert.False(Ui.Run(() => CustomAction.Execute(DeleteObject, lManager, lPipe, false), Ui.Click("No")));
                 Assert.False(lPipe.Deleted);
 
-                Assert.False(CustomAction.Execute(typeof(ShortenAction), lManager, lPipe, false));
-                Assert.Equal(10.0, lPipe.GetValue("Length"));
-                ((ShortenAction)CustomAction.ActionList[new Guid("{5f0e3c1a-1111-4c1e-9d1e-000000000001}")]).Fail = true;
-                ApplicationException lFailed = Assert.Throws<ApplicationException>(() => CustomAction.Execute(typeof(ShortenAction), lManager, lPipe, false));
+                Assert.False(CustomAction.Execute(typeof(RenameAction), lManager, lPipe, false));
+                Assert.Equal("P1", lPipe.GetValue("Name"));
+                ((RenameAction)CustomAction.ActionList[new Guid("{5f0e3c1a-1111-4c1e-9d1e-000000000001}")]).Fail = true;
+                ApplicationException lFailed = Assert.Throws<ApplicationException>(() => CustomAction.Execute(typeof(RenameAction), lManager, lPipe, false));
                 Assert.Equal("failed", lFailed.InnerException.Message);
-                Assert.Equal(10.0, lPipe.GetValue("Length"));
+                Assert.Equal("P1", lPipe.GetValue("Name"));
                 Assert.False(lManager.Changed);
 
                 Assert.True(Ui.Run(() => CustomAction.Execute(DeleteObject, lManager, lPipe, false), Ui.Click("Yes")));

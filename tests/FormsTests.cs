@@ -100,10 +100,10 @@ namespace Kernel.Tests
                     Assert.Equal(typeof(double), lView.Columns["Length"].ValueType);
                     Assert.Equal("Steel", lView.Rows[0].Cells["Kind"].FormattedValue);
                 }
-                lGrid.Rows[0].Cells["Length"].Value = 5.0;
-                Assert.Equal(5.0, lPipes.First.GetValue("Length"));
+                lGrid.Rows[0].Cells["Length"].Value = 15.0;
+                Assert.Equal(15.0, lPipes.First.GetValue("Length"));
                 Assert.ThrowsAny<Exception>(() => lGrid.Rows[0].Cells["Length"].Value = -1.0);
-                Assert.Equal(5.0, lPipes.First.GetValue("Length"));
+                Assert.Equal(15.0, lPipes.First.GetValue("Length"));
                 object lNew = lSource.AddNew();
                 Assert.Same(lPipes.Last, lNew);
                 Assert.Equal(2, lPipes.Count);

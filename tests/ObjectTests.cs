@@ -59,7 +59,7 @@ namespace Kernel.Tests
                 Assert.Equal(eObjectStatus.Saved, lPipe.Status);
                 Assert.False(lManager.Changed);
 
-                lManager.ExecuteActionAsGroup(a => { lPipe.SetValue("Length", 3.0); lPipe.Childs("Pipe_Sections").First.Delete(); return null; }, null, "Shorten");
+                lManager.ExecuteActionAsGroup(a => { lPipe.Childs("Pipe_Sections").First.Delete(); lPipe.SetValue("Length", 6.0); return null; }, null, "Shorten");
                 Assert.Equal("Shorten", lManager.Modifications.GetLastGroupDescriptor().Name);
                 DMObject lNew = lManager.GetObjects("Pipes").New();
                 lNew.SetValue("Name", "P3");
@@ -74,7 +74,7 @@ namespace Kernel.Tests
                 using (DataManager lOther = lDatabase.Open())
                 {
                     DMObject lRead = lOther.GetObjects("Pipes").First;
-                    Assert.Equal(3.0, lRead.GetValue("Length"));
+                    Assert.Equal(6.0, lRead.GetValue("Length"));
                     Assert.Equal(6.0, lRead.Childs("Pipe_Sections").First.GetValue("Length"));
                     lRead.Childs("Pipe_Sections").Clear();
                     lRead.Delete();
@@ -91,7 +91,7 @@ namespace Kernel.Tests
             using (TestDatabase lDatabase = new TestDatabase())
             {
                 DMObject lPipe = lDatabase.NewPipe("P1");
-                lPipe.SetValue("Length", 2.0);
+                lPipe.SetValue("Length", 12.0);
                 DMObject lNew = lDatabase.Manager.GetObjects("Materials").New();
                 lNew.SetValue("Name", "Copper");
                 lDatabase.Manager.DataModel.Entities["Material"].TableName = "NO_TABLE";

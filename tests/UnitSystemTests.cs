@@ -39,6 +39,8 @@ namespace Kernel.Tests
                     Assert.Equal((32.81).ToString("n2"), lRead.GetAsString("Length"));
                     Assert.Equal("ft", lOther.GetMUAbreviation(1000));
                     Assert.Equal("Length (ft)", lRead.Descriptor.Attributes["Length"].GetNameWithMU(lOther));
+                    Assert.Equal(32.81, lRead.Descriptor.PropertyCollection["Length"].GetValue(lRead));
+                    Assert.Equal("Length (ft):", new Kernel.Edit.CustomForm { DataManager = lOther }.BuildString("Length", 1000, true));
                     lRead.SetValue("Length", 100.0);
                     Assert.Equal(30.48, (double)lRead.GetValue("Length", true), 9);
                     Assert.Contains(string.Format(Resource.cs_fmt_LessOrEqualThan, 3280.84), Assert.Throws<CheckException>(() => lRead.SetValue("Length", 4000.0)).Message);

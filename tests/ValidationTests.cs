@@ -42,16 +42,23 @@ namespace Kernel.Tests
         }
 
         [Fact]
-        public void BusinessRulesOfTheEntityAreCheckedAndCorrected()
+        public void BusinessRulesOfTheAttributeTheRelationShipAndTheEntity()
         {
             using (TestDatabase lDatabase = new TestDatabase())
             {
                 DMObject lPipe = lDatabase.NewPipe("P1");
                 lPipe.SetValue("Length", 5.0);
+                Assert.Equal(10.0, lPipe.GetValue("Length"));
+                DMObjectList lSections = lPipe.Childs("Pipe_Sections");
+                Assert.Equal(string.Empty, lSections.Error);
+                lSections.New().SetValue("Length", 3.0);
+                Assert.Equal("The sections of P1 are longer than the pipe", lSections.Error);
                 Assert.Throws<ObjectCustomException>(() => lPipe.Check());
                 CustomBusinessRule.CheckAndCorrect("SectionsFit", lPipe, false);
-                Assert.Equal(10.0, lPipe.GetValue("Length"));
+                Assert.Equal(13.0, lPipe.GetValue("Length"));
                 lPipe.Check();
+                lDatabase.Manager.Modifications.UndoAll();
+                Assert.Equal(10.0, lPipe.GetValue("Length"));
             }
         }
 
