@@ -72,9 +72,7 @@ namespace SqliteDS
         {
             if (fCommand == null)
                 return;
-            // a committed transaction can't be rolled back any more
-            if (fCommand.Transaction != null && fCommand.Transaction.Connection == null)
-                fCommand.Transaction = null;
+            ForgetFinishedTransaction();
             base.Dispose();
         }
 
@@ -95,11 +93,19 @@ namespace SqliteDS
             return Convert.ChangeType(lValue, aType, CultureInfo.InvariantCulture);
         }
 
-        private DbCommand Prepare(string aSQL, params object[] aValues)
+        /// <summary>
+        /// A committed or rolled back transaction no longer belongs to the command's connection
+        /// and can't be rolled back any more
+        /// </summary>
+        private void ForgetFinishedTransaction()
         {
-            // a finished transaction no longer belongs to the command's connection
             if (fCommand.Transaction != null && fCommand.Transaction.Connection == null)
                 fCommand.Transaction = null;
+        }
+
+        private DbCommand Prepare(string aSQL, params object[] aValues)
+        {
+            ForgetFinishedTransaction();
             fCommand.CommandText = aSQL;
             fCommand.Parameters.Clear();
             for (int i = 0; i < aValues.Length; i++)

@@ -21,7 +21,6 @@ namespace Kernel.Tests
                 Assert.IsType<SqliteProvider>(lManager.DataSource);
                 Assert.False(lManager.DataSource.Connected);
                 Assert.Equal(Resource.err_PtoviderNotConnected, Assert.Throws<Exception>(() => lManager.GetObjects("Pipes")).Message);
-                lManager.DataSource.ConnectionString = lManager.DataSource.ConnectionString;
                 Assert.Equal(lDatabase.File, ((SqliteProvider)lManager.DataSource).FileName);
                 lManager.DataSource.Connected = true;
                 Assert.Empty(lManager.GetObjects("Pipes"));
