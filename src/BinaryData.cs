@@ -98,7 +98,7 @@ namespace Kernel
         Owner.Status = eObjectStatus.Changed;
 
       Owner.DataManager.Modifications.Add(
-        new BinaryDataChanged(Owner, null, lStatus, lOldValue));
+        new BinaryDataChanged(Owner, Descriptor, lStatus, lOldValue));
     }
 
     public static Type ValueType

@@ -36,8 +36,10 @@ namespace Kernel
 
     internal override void InternalSetArray(object aValue)
     {
-      // Null bytes, or bytes that fail to decode, leave the previous image in place.
+      // Null bytes, or bytes that fail to decode, leave the previous image in place; zero bytes
+      // mean no picture.
       if (aValue == null) return;
+      if ((aValue as byte[]).Length == 0) { value = null; return; }
       // The stream is not disposed, because GDI+ requires it to stay open for the lifetime of an
       // image read from it.
       Stream lStream = new MemoryStream(aValue as byte[]);

@@ -40,7 +40,7 @@ namespace Kernel.Tests
                 CustomProvider lProvider = lDatabase.Manager.DataSource;
                 List<UpdateCommandExecutedEventArgs> lExecuted = new List<UpdateCommandExecutedEventArgs>();
                 lProvider.UpdateCommandExecuted += (s, e) => lExecuted.Add(e);
-                Assert.True(lProvider.RunUpdate("create table EX_A (ID integer); -- a comment\ninsert into EX_A values (1);", "", new Version(1, 1), "Pipes"));
+                Assert.True(lProvider.RunUpdate("create table EX_A (ID integer); -- a comment\ninsert into EX_A\nvalues (1);", "", new Version(1, 1), "Pipes"));
                 Assert.Equal(2, lExecuted.Count);
                 Assert.Null(lExecuted[1].CommandException);
                 Assert.Equal(new Version(1, 1), lProvider.GetVersion("Pipes"));

@@ -23,6 +23,7 @@ namespace Kernel.Tests
                 lModel.WriteFile(lFile);
                 DataModel lRead = new DataModel();
                 lRead.ReadFromFile(lFile);
+                lRead.ReadFromFile(lFile);
                 Kernel.Description.Attribute lLength = lRead.Entities["Pipe"].Attributes["Length"];
                 Assert.Equal("Length", lLength.Domain.Code);
                 Assert.Equal("1000", lLength.Checks["LengthBounds"].Data["MaxValue"]);

@@ -150,13 +150,17 @@ namespace Kernel.Tests
                 ((RTFText)lPipe.GetValue("Notes")).Value = "{\\rtf1 text}";
                 System.Drawing.Bitmap lBitmap = new System.Drawing.Bitmap(3, 2);
                 ((Picture)lPipe.GetValue("Drawing")).Value = lBitmap;
+                lDatabase.Manager.Modifications.Undo();
+                Assert.Null(((Picture)lPipe.GetValue("Drawing")).Value);
+                ((Picture)lPipe.GetValue("Drawing")).Value = lBitmap;
                 string lFile = System.IO.Path.GetTempFileName();
                 System.IO.File.WriteAllText(lFile, "document");
                 ((FileData)lPipe.GetValue("Document")).UploadFile(lFile);
                 System.IO.File.Delete(lFile);
                 lDatabase.Manager.Save();
                 ((RTFText)lPipe.GetValue("Notes")).Value = "other";
-                lDatabase.Manager.Modifications.Undo();
+                ((RTFText)lPipe.GetValue("Notes")).SetArray(new byte[] { 65, 0 });
+                lDatabase.Manager.Modifications.UndoAll();
                 Assert.Equal("{\\rtf1 text}", lPipe.GetValue("Notes").ToString());
                 using (DataManager lOther = lDatabase.Open())
                 {

@@ -40,6 +40,7 @@ namespace Kernel.Tests
                     Assert.Equal("ft", lOther.GetMUAbreviation(1000));
                     Assert.Equal("Length (ft)", lRead.Descriptor.Attributes["Length"].GetNameWithMU(lOther));
                     Assert.Equal(32.81, lRead.Descriptor.PropertyCollection["Length"].GetValue(lRead));
+                    Assert.Equal(new object[] { 32.81, 32.81 }, new[] { lOther.GetObjects("Pipes").Sum("Length", false), lOther.GetObjects("Pipes").Sum("Length", 0, 0, false) });
                     Assert.Equal("Length (ft):", new Kernel.Edit.CustomForm { DataManager = lOther }.BuildString("Length", 1000, true));
                     lRead.SetValue("Length", 100.0);
                     Assert.Equal(30.48, (double)lRead.GetValue("Length", true), 9);

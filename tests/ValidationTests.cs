@@ -38,6 +38,8 @@ namespace Kernel.Tests
                 Assert.Equal("", lOther.GetValue("Name"));
                 Assert.Throws<ObjectValueIsNullException>(() => lOther.Check());
                 lPipe.Check();
+                lDatabase.Manager.GetObjects("Pipes").New();
+                lOther.SetValue("Length", 2.0);
             }
         }
 

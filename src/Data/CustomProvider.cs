@@ -444,7 +444,7 @@ namespace Kernel.Data
         for (int i = 0; i < commands.Length; i++)
         {
           commands[i] = commands[i].Trim();
-          commands[i] = commands[i].Replace("\n", "");
+          commands[i] = commands[i].Replace("\n", " ");
         }
       }
       return commands;

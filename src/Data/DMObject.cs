@@ -523,7 +523,7 @@ namespace Kernel.Data
             if (!Descriptor.IsKeyExists)
                 return null;
             foreach (Kernel.Description.Attribute lAttr in Descriptor.Attributes)
-                if (lAttr.PartOfKey && GetSourceValue(lAttr.Index, true) == null)
+                if (lAttr.PartOfKey && !ObjectValueIsNullException.HasValue(this, lAttr))
                     return null;
             foreach (DMObject lObject in List)
                 if (lObject != this && HasSameKey(lObject))

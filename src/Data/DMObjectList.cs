@@ -244,7 +244,7 @@ namespace Kernel.Data
         {
             object Result = null;
             for (int i = 0; i < Count; i++)
-                Result = ValuesOperator.Sum(this[i].GetSourceValue(aCode), Result);
+                Result = ValuesOperator.Sum(this[i].GetValue(aCode, aSource), Result);
             return Result;
         }
 
@@ -255,7 +255,7 @@ namespace Kernel.Data
         {
             object Result = null;
             for (int i = aFrom; i <= aTo; i++)
-                Result = ValuesOperator.Sum(this[i].GetSourceValue(aCode), Result);
+                Result = ValuesOperator.Sum(this[i].GetValue(aCode, aSource), Result);
             return Result;
         }
 

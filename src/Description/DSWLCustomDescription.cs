@@ -197,6 +197,7 @@ namespace Kernel.Description
 			fEntities.Clear();
 			fRelationShips.Clear();
 			fDomains.Clear();
+			businessRules.Clear();
 		}
 
 		public void ReadFile(string aFileName, bool aDefault)
