@@ -138,11 +138,13 @@ namespace Kernel.Tests
                 DataManager lManager = lDatabase.Manager;
                 DMObjectList lCoating = lDatabase.NewPipe("P1").Childs("Pipe_Coating");
                 Form lDialog = null;
+                bool lShown = false;
                 Assert.True(Ui.Run(() => CustomAction.Execute(new Guid("{e95fefa2-569a-36fe-ae08-9a49a0f30438}"), lManager, lCoating, false),
-                    f => { lDialog = f; Ui.Click("OK")(f); },
+                    f => { lDialog = f; lShown = Ui.Find<CoatingForm>(f, c => true).Visible; Ui.Click("OK")(f); },
                     Ui.Click("OK"),
                     f => { Ui.Find<TextBox>(f, t => t.Name == "attr_Coating_Name").Text = "Paint"; Ui.Click("OK")(f); }));
                 Assert.IsType<frmActionDialog>(lDialog);
+                Assert.True(lShown);
                 Assert.Equal("Paint", lCoating.First.GetValue("Name"));
                 lManager.Save();
                 Assert.Equal(1, lDatabase.Count("EX_COATING"));

@@ -66,6 +66,7 @@ namespace Kernel.Tests
             Assert.Equal(3, lItems.Count);
             PropertyDescriptorCollection lProperties = TypeDescriptor.GetProperties(lItems[0]);
             Assert.Equal("MinValue", lProperties["Key"].GetValue(lItems[0]));
+            Assert.Equal("MinValue", typeof(CollectionEditor).GetMethod("GetDisplayText", lFlags).Invoke(lEditor, new[] { lItems[0] }));
             Assert.Equal("0", lProperties["Value"].GetValue(lItems[0]));
             Assert.Throws<XmlException>(() => lProperties["Key"].Converter.ConvertFrom("no name"));
 
@@ -73,6 +74,8 @@ namespace Kernel.Tests
             Assert.Equal("", TypeDescriptor.GetProperties(lNew)["Value"].GetValue(lNew));
             lProperties["Key"].SetValue(lNew, lProperties["Key"].Converter.ConvertFrom("Step"));
             lProperties["Value"].SetValue(lNew, "5");
+            Assert.Throws<TargetInvocationException>(() => typeof(CollectionEditor).GetMethod("SetItems", lFlags).Invoke(lEditor, new object[] { lCheck.Data, new[] { lItems[1], lItems[1] } }));
+            Assert.Equal(3, lCheck.Data.Count);
             lItems.RemoveAt(0);
             lItems.Add(lNew);
             typeof(CollectionEditor).GetMethod("SetItems", lFlags).Invoke(lEditor, new object[] { lCheck.Data, lItems.ToArray() });

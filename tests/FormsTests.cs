@@ -47,13 +47,15 @@ namespace Kernel.Tests
             using (Form lHost = new Form())
             {
                 DMObject lPipe = lDatabase.NewPipe("P1");
-                lPipe.Childs("Pipe_Coating").New().SetValue("Name", "Paint");
                 lHost.Show();
                 CustomForm lForm = CustomForm.GetInstance(lHost, lDatabase.Manager, typeof(PipeForm));
                 Assert.Same(lForm, CustomForm.GetInstance(lHost, lDatabase.Manager, typeof(PipeForm)));
                 lForm.Object = lPipe;
                 TextBox lName = (TextBox)lForm.Controls["attr_Pipe_Name"];
                 CustomForm lCoating = (CustomForm)lForm.Controls["rshp_Pipe_Coating"];
+                Assert.True(lCoating.Visible);
+                lPipe.Childs("Pipe_Coating").New().SetValue("Name", "Paint");
+                Application.DoEvents();
                 Assert.Equal("P1", lName.Text);
                 Assert.Equal("2", lForm.Controls["func_Sections"].Text);
                 Assert.Same(lPipe.Childs("Pipe_Coating").First, lCoating.Object);
@@ -68,6 +70,9 @@ namespace Kernel.Tests
                 Assert.Equal("Zinc", lCoating.Controls["attr_Coating_Name"].Text);
                 lDatabase.Manager.Modifications.Undo();
                 Assert.Equal("Paint", lCoating.Controls["attr_Coating_Name"].Text);
+                lDatabase.Manager.Modifications.UndoAll();
+                Application.DoEvents();
+                Assert.Null(lCoating.Object);
                 CustomModification lRename = null;
                 lDatabase.Manager.DataChanged += m => lRename = m;
                 lPipe.SetValue("Name", "P3");
@@ -107,6 +112,7 @@ namespace Kernel.Tests
                 object lNew = lSource.AddNew();
                 Assert.Same(lPipes.Last, lNew);
                 Assert.Equal(2, lPipes.Count);
+                Assert.Equal(3, lBound.Rows.Count);
             }
         }
     }

@@ -31,6 +31,7 @@ namespace Kernel.Action
             CustomForm editor = Activator.CreateInstance(EditorForEntity.GetEditor(list.First.Descriptor.Code)) as CustomForm;
             editor.DataManager = aDataManger;
 			editor.ActivateForm();
+			editor.Show();
 			editor.Object = list.First;
 			return (frmActionDialog.Execute(list == null ? Name : list.Descriptor.Name, new OnButtonClick(OnPressButton), ActionDialogButton.OKCancel, editor) == ActionDialogResult.OK);
 		}

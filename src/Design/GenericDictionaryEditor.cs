@@ -130,12 +130,21 @@ namespace Kernel.Design
             return lItems.ToArray();
         }
 
+        protected override string GetDisplayText(object value)
+        {
+            return Convert.ToString(((EditableKeyValuePair<TKey, TValue>)value).Key);
+        }
+
+        /// <summary>A repeated key throws before the dictionary is changed</summary>
         protected override object SetItems(object editValue, object[] value)
         {
             IDictionary<TKey, TValue> lDictionary = (IDictionary<TKey, TValue>)editValue;
-            lDictionary.Clear();
+            Dictionary<TKey, TValue> lEdited = new Dictionary<TKey, TValue>();
             foreach (EditableKeyValuePair<TKey, TValue> lPair in value)
-                lDictionary.Add(lPair.Key, lPair.Value);
+                lEdited.Add(lPair.Key, lPair.Value);
+            lDictionary.Clear();
+            foreach (KeyValuePair<TKey, TValue> lPair in lEdited)
+                lDictionary.Add(lPair);
             return lDictionary;
         }
     }

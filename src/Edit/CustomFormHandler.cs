@@ -25,6 +25,7 @@ namespace Kernel.Edit
     protected internal override void InitializeComponent()
     {
       Control.InitializeHandlers(Control);
+      Control.Show();
     }
 
     public new CustomForm Control
@@ -42,7 +43,10 @@ namespace Kernel.Edit
 
     public override void RefreshData()
     {
-      Control.RefreshData();
+      if (HandlerType == eHandlerType.RelationShip && Control.Object != Owner.Object.Childs(Code).First)
+        InternalObjectToControl();
+      else
+        Control.RefreshData();
     }
 
     public override bool IsMakedBy(CustomModification aModification)

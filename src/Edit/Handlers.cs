@@ -258,7 +258,9 @@ namespace Kernel.Edit
 
     public override object AddNew()
     {
-      return (DataSource as DMObjectList).New();
+      DMObject result = (DataSource as DMObjectList).New();
+      OnListChanged(new ListChangedEventArgs(ListChangedType.ItemAdded, IndexOf(result)));
+      return result;
     }
   }
 }
