@@ -92,11 +92,6 @@ namespace Kernel.Data
             }
         }
 
-        public object GetSourceValue(string aCode)
-        {
-            return GetValue(aCode, true);
-        }
-
         public double? GetDouble(string aCode, bool aSource)
         {
             object lValue = GetValue(aCode, aSource);
@@ -212,11 +207,7 @@ namespace Kernel.Data
                 List.fObjects.Insert(lIndex < 0 ? ~lIndex : lIndex, this);
             }
             if (!DataManager.Copying)
-            {
-                DMObject lOther = FindWithSameKey();
-                if (lOther != null)
-                    throw new ObjectListUniqueConstraintViolated(this, lOther);
-            }
+                ObjectListUniqueConstraintViolated.Check(this);
             foreach (AttachedBusinessRule lRule in lAttr.AttachedBusinessRules)
                 if (lRule.IsCheckOn(CheckOnType.Change))
                     lRule.BusinessRule.GetRealisation().CheckAndCorrect(lRule.BusinessRule, this, false);
