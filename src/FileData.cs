@@ -79,11 +79,17 @@ namespace Kernel
 		{
 			FileStream lFS = File.OpenRead(aFile);
 			FileContent lValue = new FileContent();
-			lValue.Ext = Path.GetExtension(aFile);
-			lValue.Data = new byte[lFS.Length];
-			// The whole file is read at once, so its size must fit in an int.
-			lFS.Read(lValue.Data, 0, (int)lFS.Length);
-			lFS.Close();
+			try
+			{
+				lValue.Ext = Path.GetExtension(aFile);
+				lValue.Data = new byte[lFS.Length];
+				// The whole file is read at once, so its size must fit in an int.
+				lFS.Read(lValue.Data, 0, (int)lFS.Length);
+			}
+			finally
+			{
+				lFS.Close();
+			}
 
 			this.Value = lValue;
 		}
@@ -149,11 +155,14 @@ namespace Kernel
 			try
 			{
 				// A new GUID name in the temp folder keeps each opened copy separate, and the
-				// stored extension decides which program Process.Start launches.
-				string lFileName = Path.GetTempPath() + Guid.NewGuid().ToString() + (value as FileContent).Ext;
-				FileStream lSW = File.Create(lFileName);
-				lSW.Write((value as FileContent).Data, 0, (value as FileContent).Data.Length);
-				lSW.Close();
+				// stored extension decides which program Process.Start launches; only its last
+				// extension is taken, so no folder part leads the file out of the temp folder.
+				string lFileName = Path.GetTempPath() + Guid.NewGuid().ToString() + Path.GetExtension((value as FileContent).Ext);
+				using (FileStream lSW = File.Create(lFileName))
+				{
+					lSW.Write((value as FileContent).Data, 0, (value as FileContent).Data.Length);
+					lSW.Close();
+				}
 				Process.Start(lFileName);
 			}
 			catch (Exception e)

@@ -60,7 +60,16 @@ namespace Kernel
 			if (realisations == null)
 			{
 				realisations = new Dictionary<string, Type>();
-				ReadAttributes.Read(typeof(RealisationOf), new OnFindAttribute(OnFindAttribute));
+				try
+				{
+					ReadAttributes.Read(typeof(RealisationOf), new OnFindAttribute(OnFindAttribute));
+				}
+				catch
+				{
+					// A failed scan is made again on the next lookup.
+					realisations = null;
+					throw;
+				}
 			}
 
 			Type lReal;

@@ -38,8 +38,15 @@ namespace Kernel
 
 			(lForm as IConnectionOptions).GetData(aProvider);
 
-			if (lFrm.ShowDialog() != DialogResult.OK) return false;
-			return true;
+			try
+			{
+				if (lFrm.ShowDialog() != DialogResult.OK) return false;
+				return true;
+			}
+			finally
+			{
+				lFrm.Dispose();
+			}
 		}
 
 		private void CancButton_Click(object sender, EventArgs e)

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Example;
 using Kernel.Description;
 using Xunit;
@@ -35,6 +37,36 @@ namespace Kernel.Tests
             }
             finally
             {
+                File.Delete(lFile);
+            }
+        }
+
+        [Fact]
+        public void NamesReadInTheInterfaceLanguageAreWrittenBesideTheDefaultOnes()
+        {
+            string lFile = Path.GetTempFileName();
+            CultureInfo lCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                File.WriteAllText(lFile, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pipes.xml"))
+                    .Replace("Name=\"Pipe\"", "Name=\"Pipe\" Name.Ru=\"Труба\"").Replace("Label=\"Steel\"", "Label=\"Steel\" Label.Ru=\"Сталь\"")
+                    .Replace("ValueType=\"String\" Mandatory=\"true\" />", "Mandatory=\"true\" />"));
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("ru-RU");
+                DataModel lModel = new DataModel();
+                lModel.ReadFromFile(lFile);
+                Assert.Equal("Сталь", lModel.Entities["Pipe"].Attributes["Kind"].ValueList[0].Label);
+                Assert.False(lModel.Entities["Coating"].Attributes["Name"].IsBinaryData);
+                lModel.WriteFile(lFile);
+                lModel.ReadFromFile(lFile);
+                Assert.Equal("Труба", lModel.Entities["Pipe"].Name);
+                Thread.CurrentThread.CurrentUICulture = lCulture;
+                lModel.ReadFromFile(lFile);
+                Assert.Equal("Pipe", lModel.Entities["Pipe"].Name);
+                Assert.Equal("Steel", lModel.Entities["Pipe"].Attributes["Kind"].ValueList[0].Label);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = lCulture;
                 File.Delete(lFile);
             }
         }

@@ -81,6 +81,10 @@ namespace Kernel.Tests
 
                 lForm.ReadOnly = true;
                 Assert.True(lName.ReadOnly);
+                lForm.Object = null;
+                lForm.Object = lPipe;
+                lForm.ReadOnly = false;
+                Assert.False(lName.ReadOnly);
                 Assert.Equal(typeof(CoatingForm), EditorForEntity.GetEditor("Coating"));
                 Assert.Equal(typeof(CoatingForm), EditorForRelations.GetEditor("Pipe_Coating"));
                 Assert.Null(EditorForEntity.GetEditor("Pipe"));

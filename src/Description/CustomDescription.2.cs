@@ -12,6 +12,8 @@ namespace Kernel.Description
     {
         private string fCode;
         private string fName;
+        /// <summary>Наименование на языке по умолчанию, если прочитано наименование на языке интерфейса.</summary>
+        private string fDefaultName;
         private string fComment;
         /// <summary>Признак описания по умолчанию.</summary>
         protected bool fDefault;
@@ -94,6 +96,7 @@ namespace Kernel.Description
             fDefault = aDefault;
             fCode = aNode.GetAttribute("Code");
             fName = aNode.GetAttribute("Name" + GetLanguageExt());
+            fDefaultName = fName == string.Empty ? null : aNode.GetAttribute("Name");
             if (fName == string.Empty)
             {
                 fName = aNode.GetAttribute("Name");
@@ -134,7 +137,11 @@ namespace Kernel.Description
                 return;
             }
             aNode.SetAttribute("Code", fCode);
-            aNode.SetAttribute("Name", fName);
+            aNode.SetAttribute("Name", fDefaultName ?? fName);
+            if (fDefaultName != null && fDefaultName != fName)
+            {
+                aNode.SetAttribute("Name" + GetLanguageExt(), fName);
+            }
             aNode.SetAttribute("Comment", fComment);
             WriteSection(aNode, "BRCh", attachedBusinessRules);
             fModified = false;

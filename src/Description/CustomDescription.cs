@@ -120,6 +120,8 @@ namespace Kernel.Description
 		Domain fDomain;
 		Type fValueType;
 		object fDefaultValue;
+		/// <summary>Метки списка значений на языке по умолчанию</summary>
+		string[] fDefaultLabels;
 
 		System.Reflection.MethodInfo fMethodInfo;
 
@@ -173,8 +175,10 @@ namespace Kernel.Description
 			}
 			XmlNodeList lNodeList = aNode.SelectNodes("Value");
 			ValueList = new ValueLabelPair[lNodeList.Count];
+			fDefaultLabels = new string[lNodeList.Count];
 			for (int j = 0; j < lNodeList.Count; j++)
 			{
+				fDefaultLabels[j] = ((XmlElement)lNodeList[j]).GetAttribute("Label");
 				string lValue1 = ((XmlElement)lNodeList[j]).GetAttribute("Label" + GetLanguageExt());
 				if (lValue1 == String.Empty)
 					lValue1 = ((XmlElement)lNodeList[j]).GetAttribute("Label");
@@ -201,7 +205,9 @@ namespace Kernel.Description
 				{
 					XmlElement lElement = aNode.OwnerDocument.CreateElement("Value");
 					lElement.SetAttribute("Value", ValueList[j].Value.ToString());
-					lElement.SetAttribute("Label", ValueList[j].Label);
+					lElement.SetAttribute("Label", fDefaultLabels[j]);
+					if (fDefaultLabels[j] != ValueList[j].Label)
+						lElement.SetAttribute("Label" + GetLanguageExt(), ValueList[j].Label);
 					aNode.AppendChild(lElement);
 				}
 			if (fDefaultValue != null)
@@ -304,7 +310,7 @@ namespace Kernel.Description
 			get
 			{
 				if (!isBinary.HasValue)
-					isBinary = ValueType.Equals(typeof(BinaryData)) || ValueType.IsSubclassOf(typeof(BinaryData));
+					isBinary = ValueType != null && (ValueType.Equals(typeof(BinaryData)) || ValueType.IsSubclassOf(typeof(BinaryData)));
 				return isBinary.Value;
 			}
 		}
@@ -380,7 +386,7 @@ namespace Kernel.Description
 		/// </remarks>
 		public object GetDefaultValue()
 		{
-			if (!isDFCalculated)
+			if (!isDFCalculated || DFValue is DateTime)
 			{
 				if (Mandatoty)
 				{
@@ -389,13 +395,13 @@ namespace Kernel.Description
 						case TypeCode.Byte:
 						case TypeCode.Int16:
 						case TypeCode.Int32:
-						case TypeCode.Int64: DFValue = 0; break;
+						case TypeCode.Int64: DFValue = Convert.ChangeType(0, System.Type.GetTypeCode(ValueType)); break;
 						case TypeCode.Double: DFValue = (Double)0; break;
 						case TypeCode.String: DFValue = String.Empty; break;
 						case TypeCode.Boolean: DFValue = false; break;
 						case TypeCode.DateTime: DFValue = DateTime.Now; break;
 					}
-					if (ValueType.Equals(typeof(System.TimeSpan)))
+					if (typeof(System.TimeSpan).Equals(ValueType))
 						DFValue = System.TimeSpan.FromSeconds(0);
 				}
 				this.isDFCalculated = true;

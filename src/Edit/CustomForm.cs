@@ -60,7 +60,7 @@ namespace Kernel.Edit
       {
         if ((aContainer.Controls.Count > 0) && (!aContainer.Controls[0].GetType().Equals(aType)))
         {
-          foreach (Control lControl in aContainer.Controls)
+          foreach (Control lControl in new System.Collections.ArrayList(aContainer.Controls))
             lControl.Dispose();
           aContainer.Controls.Clear();
         }
@@ -357,7 +357,7 @@ namespace Kernel.Edit
     [DllImport("user32.dll", EntryPoint = "PostMessage")]
     public static extern int PostMessage(int hWnd, uint Msg, long wParam, long lParam);
 
-    protected const int WM_Refresh = 0xA;
+    protected const int WM_Refresh = 0x0400 + 0xA; // WM_USER + 0xA, apart from the system's messages
     protected const int WM_SETREDRAW = 0x000B;
 
     private bool postProcessed = true;

@@ -28,7 +28,7 @@ namespace Kernel.Edit
   {
     public DbConnectionStringBuilder Settings = new DbConnectionStringBuilder();
     private string code;
-    bool initialReadOnly;
+    bool? initialReadOnly;
 
     public CustomHandler(Control aControl, CustomForm aOwner)
     {
@@ -216,9 +216,11 @@ namespace Kernel.Edit
 
     public void SetReadOnly(bool aValue)
     {
-      if (aValue)
+      if (aValue && !initialReadOnly.HasValue)
         initialReadOnly = InternalGetReadOnly();
-      InternalSetReadOnly(initialReadOnly | aValue);
+      InternalSetReadOnly(initialReadOnly.GetValueOrDefault() | aValue);
+      if (!aValue)
+        initialReadOnly = null;
     }
 
     public virtual bool IsMakedBy(CustomModification aModification)
