@@ -72,7 +72,6 @@ namespace SqliteDS
         {
             if (fCommand == null)
                 return;
-            ForgetFinishedTransaction();
             base.Dispose();
         }
 
@@ -93,19 +92,8 @@ namespace SqliteDS
             return Convert.ChangeType(lValue, aType, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>
-        /// A committed or rolled back transaction no longer belongs to the command's connection
-        /// and can't be rolled back any more
-        /// </summary>
-        private void ForgetFinishedTransaction()
-        {
-            if (fCommand.Transaction != null && fCommand.Transaction.Connection == null)
-                fCommand.Transaction = null;
-        }
-
         private DbCommand Prepare(string aSQL, params object[] aValues)
         {
-            ForgetFinishedTransaction();
             fCommand.CommandText = aSQL;
             fCommand.Parameters.Clear();
             for (int i = 0; i < aValues.Length; i++)

@@ -117,6 +117,21 @@ namespace Kernel.Tests
         }
 
         [Fact]
+        public void ImportMatchesByAKeyWhoseLinkIsEmptyOnBothSides()
+        {
+            using (TestDatabase lSource = new TestDatabase())
+            using (TestDatabase lExchange = new TestDatabase())
+            {
+                lSource.Manager.GetObjects("Pipes").New().SetValue("Name", "P1");
+                lSource.Manager.Save();
+                Export(lSource, lExchange, null);
+                lSource.Manager.DataModel.RelationShips["Pipe_Material"].PartOfKey = true;
+                Assert.Equal(State.Complited, Import.Execute(lExchange.ConnectionString, lSource.Manager, new Handler()).State);
+                Assert.Single(lSource.Manager.GetObjects("Pipes"));
+            }
+        }
+
+        [Fact]
         public void ImportRefusesASourceWithoutOrderAndCanBeAborted()
         {
             using (TestDatabase lSource = new TestDatabase())

@@ -17,8 +17,10 @@ namespace Kernel.Tests
                 lDatabase.NewPipe("P1");
                 using (DataManager lManager = lDatabase.Open())
                 {
+                    lManager.DataModel.RelationShips["Pipe_Sections"].MandForEnt1 = true;
                     DMObject lPipe = lManager.GetObjects("Pipes").First;
                     Assert.IsType<Pipe>(lPipe);
+                    Assert.Equal(2, lPipe.Childs("Pipe_Sections").Count);
                     Assert.Equal(eObjectStatus.Saved, lPipe.Status);
                     Assert.Equal("P1", lPipe.ToString());
                     Assert.Equal("Steel", lPipe.GetAsString("Kind"));
@@ -58,6 +60,16 @@ namespace Kernel.Tests
                 Assert.Equal(10.0, lPipe.GetValue("Length"));
                 Assert.Equal(eObjectStatus.Saved, lPipe.Status);
                 Assert.False(lManager.Changed);
+                ((RTFText)lPipe.GetValue("Notes")).SetArray(new byte[] { 65, 0 });
+                lPipe.SetValue("Length", 12.0);
+                ((RTFText)lPipe.GetValue("Notes")).SetArray(new byte[] { 66, 0 });
+                lManager.Modifications.Undo();
+                Assert.Equal("A", lPipe.GetValue("Notes").ToString());
+                Assert.Equal(12.0, lPipe.GetValue("Length"));
+                lManager.DataModel.Entities["Pipe"].Attributes["Kind"].Mandatoty = false;
+                lPipe.SetValue("Kind", null);
+                Assert.Contains(Resource.cs_Null, lManager.Modifications.GetLastGroupDescriptor().Name);
+                lManager.Modifications.UndoAll();
 
                 lManager.ExecuteActionAsGroup(a => { lPipe.Childs("Pipe_Sections").First.Delete(); lPipe.SetValue("Length", 6.0); return null; }, null, "Shorten");
                 Assert.Equal("Shorten", lManager.Modifications.GetLastGroupDescriptor().Name);

@@ -84,6 +84,10 @@ namespace Kernel.Tests
                 Assert.Equal("Length", lSystem.GetDomainInUS(1000).Domain.ToString());
                 Assert.Throws<ObjectListCustomException>(() => lSystem.Domains.New());
                 Assert.Throws<ObjectDeleteException>(() => lSystem.Domains.First.Delete());
+                DomainInUS lEntry = lSystem.GetDomainInUS(1000);
+                lEntry.Domain = null;
+                Assert.Empty(lEntry.GetLink("DUS_MU").GetVariants());
+                lManager.Modifications.Undo();
 
                 UnitSystem lCopy = (UnitSystem)lManager.GetObjects("DM_UnitSystems").New();
                 lSystem.CopyTo(lCopy, true);

@@ -138,8 +138,8 @@ namespace Kernel.Data
                 object oldValue = UnitSystem.GetValueInUS(Object.DataManager.UnitSystem, Desciptor, OldValue);
                 if (Desciptor.ValueList.Length > 0)
                 {
-                    newValue = ValueLabelPair.GetPair(Desciptor.ValueList, (byte)NewValue).Label;
-                    oldValue = ValueLabelPair.GetPair(Desciptor.ValueList, (byte)OldValue).Label;
+                    newValue = NewValue == null ? null : ValueLabelPair.GetPair(Desciptor.ValueList, (byte)NewValue).Label;
+                    oldValue = OldValue == null ? null : ValueLabelPair.GetPair(Desciptor.ValueList, (byte)OldValue).Label;
                 }
                 return string.Format(Resource.cs_ModName_ValueChanged_fmt4, Object, Desciptor.Name, oldValue==null?Resource.cs_Null:oldValue, newValue==null?Resource.cs_Null:newValue);
             }

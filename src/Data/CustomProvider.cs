@@ -5,6 +5,7 @@ using System.Data.Common;
 using Kernel.Description;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -141,6 +142,8 @@ namespace Kernel.Data
       if (fCommand.Transaction != null)
       {
         fCommand.Transaction.Commit();
+        fCommand.Transaction.Dispose();
+        fCommand.Transaction = null;
       }
     }
     protected void InternalRollBack()
@@ -148,6 +151,8 @@ namespace Kernel.Data
       if (fCommand.Transaction != null)
       {
         fCommand.Transaction.Rollback();
+        fCommand.Transaction.Dispose();
+        fCommand.Transaction = null;
       }
     }
     protected void InternalBeginTransaction()
@@ -273,6 +278,7 @@ namespace Kernel.Data
     public object GetInfo(string aCode)
     {
       BinaryFormatter lFormatter = new BinaryFormatter();
+      lFormatter.Binder = new InfoBinder();
       MemoryStream lStream = new MemoryStream();
       try
       {
@@ -433,7 +439,7 @@ namespace Kernel.Data
         aSQL = aSQL.Replace("\r\n", "\n");
 
         // Регулярное выражение удаляет символы комментария /**, **/
-        Regex mregex = new Regex(@"/\*.*\*/");
+        Regex mregex = new Regex(@"/\*.*?\*/", RegexOptions.Singleline);
         aSQL = mregex.Replace(aSQL, "");
 
         // Регулярное выражение удаляет, комментарии --
@@ -460,6 +466,21 @@ namespace Kernel.Data
     }
 
     #endregion
+  }
+
+  /// <summary>
+  /// Допускает при чтении хранимых значений только простые типы, строки и их массивы.
+  /// </summary>
+  internal sealed class InfoBinder : SerializationBinder
+  {
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+      Type lType = assemblyName == typeof(string).Assembly.FullName ? typeof(string).Assembly.GetType(typeName) : null;
+      Type lElement = lType != null && lType.IsArray ? lType.GetElementType() : lType;
+      if (lElement != null && (lElement.IsPrimitive || lElement == typeof(string)))
+        return lType;
+      throw new SerializationException(typeName);
+    }
   }
 
   ///<summary>Класс события сообщает информацию о результатах выполнения команды обновления</summary>

@@ -262,7 +262,15 @@ namespace Kernel.Data
             {
                 lList = aRelationShip.NewList(DataManager, this);
                 fChilds[aRelationShip.clIndex] = lList;
-                lList.ReadData();
+                try
+                {
+                    lList.ReadData();
+                }
+                catch
+                {
+                    fChilds[aRelationShip.clIndex] = null;
+                    throw;
+                }
             }
             else if (lList is DMCalcObjectList)
                 lList.ReadData();

@@ -53,9 +53,9 @@ namespace Kernel.Data
                 fObjects.TrimToSize();
                 fObjects.Sort();
             }
-            if (this.DataType == eDataType.DataSource && this.Descriptor.MandForEnt1)
+            if (this.DataType == eDataType.DataSource && this.Descriptor.MandForEnt1 && fObjects.Count == 0)
             {
-                //обязательный список - создаем объект, не оставляя следов в протоколе изменений
+                //обязательный пустой список - создаем объект, не оставляя следов в протоколе изменений
                 int modificationsCount = this.DataManager.Modifications.Count;
                 bool groupStarted = this.DataManager.Modifications.BeginGroup();
                 try
@@ -698,7 +698,7 @@ namespace Kernel.Data
 
             public void Insert(int index, object value)
             {
-                List.fObjects.Add(value);
+                List.fObjects.Insert(index, value);
             }
 
             public void Remove(object value)

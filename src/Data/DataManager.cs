@@ -106,6 +106,7 @@ namespace Kernel.Data
     /// <param name="aConnectionString">DbConnection  строка подключения</param>
     public void SetDataSource(string aConnectionString)
     {
+      Dispose();
       DbConnectionStringBuilder lBuilder = new DbConnectionStringBuilder();
       lBuilder.ConnectionString = aConnectionString;
       if (!lBuilder.ContainsKey("Assembly") | !lBuilder.ContainsKey("Provider"))
@@ -126,6 +127,7 @@ namespace Kernel.Data
     }
     public void SetDataSource(Type aDataSource)
     {
+      Dispose();
       fDataSource = (CustomProvider)Activator.CreateInstance(aDataSource, new Object[] { this });
     }
     /// <summary>
@@ -175,7 +177,15 @@ namespace Kernel.Data
         }
         lList = (DMObjectList)Activator.CreateInstance(lRelationShip.RealisationType, new Object[] {this, null, lRelationShip});
         fObjects.Add(lRelationShip.Code, lList);
-        lList.ReadData();
+        try
+        {
+          lList.ReadData();
+        }
+        catch
+        {
+          fObjects.Remove(lRelationShip.Code);
+          throw;
+        }
       }
       return lList;
     }
@@ -323,7 +333,8 @@ namespace Kernel.Data
         }
         catch (Exception lException)
         {
-          MessageBox.Show(lException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+          if (aShowError)
+            MessageBox.Show(lException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
           return false;
         }
       }
@@ -331,7 +342,8 @@ namespace Kernel.Data
       {
         if (Count == 0)
           return;
-        int i = 0;
+        // a change outside any group (GroupID 0) is undone alone
+        int i = fList[Count - 1].GroupID == 0 ? Count - 1 : 0;
         while (fList[Count - 1].GroupID != fList[i].GroupID) i++;
         UndoTo(i);
       }

@@ -118,7 +118,7 @@ namespace Kernel.Data
         }
         public override DMObjectList GetList()
         {
-            if ((Owner as DomainInUS).Domain.Measure != null)
+            if ((Owner as DomainInUS).Domain != null && (Owner as DomainInUS).Domain.Measure != null)
                 return (Owner as DomainInUS).Domain.Measure.MeasureUnits;
             else
                 return null;

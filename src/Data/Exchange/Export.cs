@@ -116,6 +116,10 @@ namespace Kernel.Data.Exchange
 					if (O != null)
 						Execute(O);
 				}
+			// объект мог быть экспортирован вместе со своим владельцем как обязательный дочерний
+			index = fromObjects.IndexOf(aObject);
+			if (index != -1)
+				return index;
 			// Вставляем экспортированный объект в список объектов-владельца
             DMObject newObject = MasterList.InitializeObject();
 			newObject.ID=aObject.ID;	// присваивание идентификатора
@@ -244,8 +248,15 @@ namespace Kernel.Data.Exchange
 			exp.toDM.DataModel = exp.fromDM.DataModel;
 			exp.toDM.DataSource.Connected = true;
 			exp.onObjectExported = OnObjectExported;
-			Results res = exp.Execute(aScenario);
-			return res;
+			try
+			{
+				Results res = exp.Execute(aScenario);
+				return res;
+			}
+			finally
+			{
+				exp.Dispose();
+			}
 		}
 
 		public override void Dispose()

@@ -106,7 +106,7 @@ namespace Kernel.Data.Exchange
 						if (((aImported.GetLink(lRs).ObjectID == -1) && (aExisting.GetLink(lRs).ObjectID != -1)) ||
 							((aImported.GetLink(lRs).ObjectID != -1) && (aExisting.GetLink(lRs).ObjectID == -1)))
 							return false;
-						else
+						else if (aImported.GetLink(lRs).ObjectID != -1)
 						{
 							Int32 lIndex = fromObjects.IndexOf(aImported.GetLink(lRs).Object);
 							if (toObjects[lIndex] != aExisting.GetLink(lRs).Object)
@@ -165,7 +165,7 @@ namespace Kernel.Data.Exchange
 		/// <returns>Эквивалентный объект, если он был найден, и null в противном случае.</returns>
 		public DMObject FindEqual(DMObject aImported, List<DMObject> aChallengers, int aFromIndex)
 		{
-			for (int i = 0; i < aChallengers.Count; i++)
+			for (int i = aFromIndex; i < aChallengers.Count; i++)
 				if (IsEqual(aImported, aChallengers[i]))
 					return aChallengers[i];
 			return null;
