@@ -395,7 +395,7 @@ namespace Kernel.Data
             {
                 DMObject To = aList.New();
                 if (this.Descriptor.Entity_2.SortType == eSortType.Index)               //Record_ID устанавливается автоматически успевай считать его как обычно заполненное поле
-                    To.InternalSetValue(this.Descriptor.Entity_2.SortAttribute.vlIndex, To.CalculateSource(Descriptor.Entity_2.SortAttribute, (object)(aList.Count - 1)));
+                    To.InternalSetValue(this.Descriptor.Entity_2.SortAttribute.vlIndex, To.CalculateSource(Descriptor.Entity_2.SortAttribute, aList.Count - 1));
 
                 aCorrespondenceTable.Add(From, To);
 
@@ -541,35 +541,35 @@ namespace Kernel.Data
         #region Implementation of IList
         public int Add(object value)
         {
-            return ((IList)GetList()).Add(value);
+            return GetList().Add(value);
         }
         public bool Contains(object value)
         {
-            return ((IList)GetList()).Contains(value);
+            return GetList().Contains(value);
         }
         public int IndexOf(object value)
         {
-            return ((IList)GetList()).IndexOf(value);
+            return GetList().IndexOf(value);
         }
         public void Insert(int index, object value)
         {
-            ((IList)GetList()).Insert(index, value);
+            GetList().Insert(index, value);
         }
         public bool IsFixedSize
         {
-            get { return ((IList)GetList()).IsFixedSize; }
+            get { return GetList().IsFixedSize; }
         }
         public bool IsReadOnly
         {
-            get { return ((IList)GetList()).IsReadOnly; }
+            get { return GetList().IsReadOnly; }
         }
         public void Remove(object value)
         {
-            ((IList)GetList()).Remove(value);
+            GetList().Remove(value);
         }
         public void RemoveAt(int index)
         {
-            ((IList)GetList()).RemoveAt(index);
+            GetList().RemoveAt(index);
         }
 
         object IList.this[int index]
@@ -589,17 +589,17 @@ namespace Kernel.Data
 
         public void CopyTo(Array array, int index)
         {
-            ((IList)GetList()).CopyTo(array, index);
+            GetList().CopyTo(array, index);
         }
 
         public bool IsSynchronized
         {
-            get { return ((IList)GetList()).IsSynchronized; }
+            get { return GetList().IsSynchronized; }
         }
 
         public object SyncRoot
         {
-            get { return ((IList)GetList()).SyncRoot; }
+            get { return GetList().SyncRoot; }
         }
 
         #endregion
@@ -608,7 +608,7 @@ namespace Kernel.Data
 
         public IEnumerator GetEnumerator()
         {
-            return ((IList)GetList()).GetEnumerator();
+            return GetList().GetEnumerator();
         }
 
         #endregion

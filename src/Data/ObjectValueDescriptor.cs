@@ -130,7 +130,7 @@ namespace Kernel.Data
 		{
 			get
 			{
-				return ((Description.RelationShip)fDescriptor).Entity_2.RealisationType;
+				return fDescriptor.Entity_2.RealisationType;
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace Kernel.Data
 		{
 			get
 			{
-				return ((Description.RelationShip)fDescriptor).DataType == Kernel.Description.eDataType.Calculated;
+				return fDescriptor.DataType == Kernel.Description.eDataType.Calculated;
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Kernel.Data
 		{
 			get
 			{
-					return ((Description.RelationShip)fDescriptor).Entity_1.RealisationType;
+					return fDescriptor.Entity_1.RealisationType;
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace Kernel.Data
 		{
 			get
 			{
-				return ((Description.RelationShip)fDescriptor).Entity_1.RealisationType;
+				return fDescriptor.Entity_1.RealisationType;
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace Kernel.Data
 		{
 			get
 			{
-				return ((Description.RelationShip)fDescriptor).Entity_2.RealisationType;
+				return fDescriptor.Entity_2.RealisationType;
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace Kernel.Data
 		/// </summary>
 		public override object GetValue(object component)
 		{
-			return (component as DMObject).Childs(((Description.RelationShip)fDescriptor).Code);
+			return (component as DMObject).Childs(fDescriptor.Code);
 		}
 
 		/// <summary>

@@ -65,7 +65,7 @@ namespace Kernel.Description
                 if (aFilter == "" || aFilter == lNode.Name)
                 {
                     TClass lItem = (TClass)Activator.CreateInstance(aType, new object[] { this });
-                    ((CustomDescription)lItem).ReadData(lNode, aDefault);
+                    lItem.ReadData(lNode, aDefault);
                     lItem.OwnerList = aList;
                     aList.Add(lItem);
                 }

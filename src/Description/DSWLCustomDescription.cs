@@ -224,7 +224,7 @@ namespace Kernel.Description
 			XmlDocument lDocument = new XmlDocument();
 			XmlElement lElement = lDocument.CreateElement("DataModel");
 			lDocument.AppendChild(lElement);
-			WriteData((XmlElement)lElement);
+			WriteData(lElement);
 			lDocument.Save(aFileName);
 		}
 
