@@ -119,8 +119,7 @@ namespace Kernel.Data
       }
       string lAssemblyName = (string)lBuilder["Assembly"];
       Assembly lAssembly = Assembly.LoadFrom(lAssemblyName);
-      lAssemblyName = (string)lBuilder["Provider"];
-      System.Type lType = lAssembly.GetType(lAssemblyName);
+      System.Type lType = lAssembly.GetType((string)lBuilder["Provider"]);
 
       fDataSource = (CustomProvider)Activator.CreateInstance(lType, new Object[] { this });
       fDataSource.ConnectionString = aConnectionString;

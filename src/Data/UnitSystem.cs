@@ -38,8 +38,7 @@ namespace Kernel.Data
 		/// </summary>
 		public DomainInUS GetDomainInUS(string aCode)
 		{
-			long aDomainID = this.DataManager.DataModel.Domains[aCode].ID;
-			return GetDomainInUS(aDomainID);
+			return GetDomainInUS(this.DataManager.DataModel.Domains[aCode].ID);
 		}
 		/// <summary>
 		/// Получить значение в US

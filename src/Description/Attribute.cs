@@ -168,8 +168,7 @@ namespace Kernel.Description
 			lValue = aNode.GetAttribute("ValueType");
 			if (lValue != "")
 			{
-				Type lType = typeof(Int64);
-				fValueType = lType.Assembly.GetType("System." + lValue);
+				fValueType = typeof(Int64).Assembly.GetType("System." + lValue);
 				if (fValueType == null)
 					fValueType = GetType().Assembly.GetType("Kernel." + lValue);
 			}

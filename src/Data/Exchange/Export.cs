@@ -250,8 +250,7 @@ namespace Kernel.Data.Exchange
 			exp.onObjectExported = OnObjectExported;
 			try
 			{
-				Results res = exp.Execute(aScenario);
-				return res;
+				return exp.Execute(aScenario);
 			}
 			finally
 			{
