@@ -85,19 +85,19 @@ namespace Kernel
       int lValueIndex = aList.Descriptor.Entity_2.Attributes[aValue].Index;
       double lAverage = 0;
       double lSumm = 0;
-      object lValue, lWaight;
+      object lValue, lWeight;
 
       foreach (DMObject lObject in aList)
       {
         lValue = lObject.GetSourceValue(lValueIndex, true);
-        lWaight = lObject.GetSourceValue(lWeightIndex, true);
+        lWeight = lObject.GetSourceValue(lWeightIndex, true);
 
         // Objects missing a value or a weight are skipped; values 10 and 20 with weights 1 and 3
         // give 70/4 = 17.5, and a zero total weight returns 0.
-        if (lValue != null && lWaight != null)
+        if (lValue != null && lWeight != null)
         {
-          lAverage += (double)lValue * (double)lWaight;
-          lSumm += (double)lWaight;
+          lAverage += (double)lValue * (double)lWeight;
+          lSumm += (double)lWeight;
         }
       }
 

@@ -15,7 +15,7 @@ namespace Kernel
 	{
 		private CustomProvider fProvider;
 		private int fTrys;
-		private static UserControl lForm;
+		private static UserControl fOptions;
 
 		public frmDBConnection(CustomProvider aProvider)
 		{
@@ -32,11 +32,11 @@ namespace Kernel
 			// ConnectionOptions returns the options control's type, which must be a UserControl
 			// implementing IConnectionOptions, since the casts here and in the handlers assume
 			// both.
-			lForm = Activator.CreateInstance(aProvider.ConnectionOptions()) as UserControl;
-			lForm.Parent = lFrm.pContainer;
-			lForm.Dock = DockStyle.Fill;
+			fOptions = Activator.CreateInstance(aProvider.ConnectionOptions()) as UserControl;
+			fOptions.Parent = lFrm.pContainer;
+			fOptions.Dock = DockStyle.Fill;
 
-			(lForm as IConnectionOptions).GetData(aProvider);
+			(fOptions as IConnectionOptions).GetData(aProvider);
 
 			try
 			{
@@ -80,7 +80,7 @@ namespace Kernel
 
     private void frmDBConnection_Activated(object sender, EventArgs e)
     {
-      (lForm as IConnectionOptions).SetFocus();
+      (fOptions as IConnectionOptions).SetFocus();
     }
   }
 }

@@ -439,12 +439,12 @@ namespace Kernel.Data
         aSQL = aSQL.Replace("\r\n", "\n");
 
         // Регулярное выражение удаляет символы комментария /**, **/
-        Regex mregex = new Regex(@"/\*.*?\*/", RegexOptions.Singleline);
-        aSQL = mregex.Replace(aSQL, "");
+        Regex lBlockComments = new Regex(@"/\*.*?\*/", RegexOptions.Singleline);
+        aSQL = lBlockComments.Replace(aSQL, "");
 
         // Регулярное выражение удаляет, комментарии --
-        Regex nregex = new Regex(@"--.*");
-        aSQL = nregex.Replace(aSQL, "");
+        Regex lLineComments = new Regex(@"--.*");
+        aSQL = lLineComments.Replace(aSQL, "");
 
         commands = aSQL.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < commands.Length; i++)

@@ -198,17 +198,17 @@ namespace Kernel.Data
           throw new DMLinkException(string.Format(Resource.err_fmt_TryEditCalcLink, Descriptor.Name), this);
         }
 
-        long aNewValue;
+        long lNewValue;
         if (value == null)
         {
-          aNewValue = -1;
+          lNewValue = -1;
           fList = null;
         }
         else
         {
-          aNewValue = value.ID;
+          lNewValue = value.ID;
         }
-        if (aNewValue == fObjectID)
+        if (lNewValue == fObjectID)
         {
           return;
         }
@@ -224,7 +224,7 @@ namespace Kernel.Data
 
         if (this.Owner.DataType == eDataType.Calculated)
         {
-          InternalSetObjectID(aNewValue);
+          InternalSetObjectID(lNewValue);
           return;
         }
         eObjectStatus lNewStatus = Owner.Status;
@@ -234,7 +234,7 @@ namespace Kernel.Data
         }
         Owner.DataManager.ExecuteActionAsGroup(
           new GroupEventHandler(GroupChangeObject),
-          new GroupData(aNewValue, lNewStatus));
+          new GroupData(lNewValue, lNewStatus));
       }
     }
 

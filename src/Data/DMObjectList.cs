@@ -76,16 +76,16 @@ namespace Kernel.Data
         protected object GroupCopyTo(object aData)
         {
             DMObjectList CopyList = (aData as object[])[0] as DMObjectList;
-            bool aCopyChilds = (bool)(aData as object[])[1];
+            bool lCopyChilds = (bool)(aData as object[])[1];
 
-            Dictionary<DMObject, DMObject> fCorrespondenceTable = new Dictionary<DMObject, DMObject>();// Соответствие старых объектов новым. Используется при копировании объектов
-            CopyValuesAndChilds(fCorrespondenceTable, CopyList, aCopyChilds);       //скопировать только значения и связи (не ID)
+            Dictionary<DMObject, DMObject> lCorrespondenceTable = new Dictionary<DMObject, DMObject>();// Соответствие старых объектов новым. Используется при копировании объектов
+            CopyValuesAndChilds(lCorrespondenceTable, CopyList, lCopyChilds);       //скопировать только значения и связи (не ID)
             //перемоделировать связи
-            foreach (KeyValuePair<DMObject, DMObject> link in fCorrespondenceTable)
+            foreach (KeyValuePair<DMObject, DMObject> link in lCorrespondenceTable)
             {
-                link.Key.CopyLinks(fCorrespondenceTable, link.Value);
+                link.Key.CopyLinks(lCorrespondenceTable, link.Value);
             }
-            fCorrespondenceTable.Clear();
+            lCorrespondenceTable.Clear();
             return null;
         }
         /// <summary>
@@ -489,22 +489,22 @@ namespace Kernel.Data
             {
                 if (Descriptor.DataType == eDataType.OwnerType) return Owner.DataType;
 
-                DMObject aObject = Owner;
-                while (aObject != null)
+                DMObject lObject = Owner;
+                while (lObject != null)
                 {
-                    if (aObject.List.Descriptor.DataType == eDataType.Calculated)
+                    if (lObject.List.Descriptor.DataType == eDataType.Calculated)
                         return eDataType.Calculated;
-                    aObject = aObject.Owner;
+                    lObject = lObject.Owner;
                 }
 
                 if (Descriptor.DataType == eDataType.DataSource)
                 {
-                    aObject = Owner;
-                    while (aObject != null)
+                    lObject = Owner;
+                    while (lObject != null)
                     {
-                        if (aObject.List.Descriptor.DataType == eDataType.DataSource)
+                        if (lObject.List.Descriptor.DataType == eDataType.DataSource)
                             return eDataType.Stored;
-                        aObject = aObject.Owner;
+                        lObject = lObject.Owner;
                     }
                 }
 

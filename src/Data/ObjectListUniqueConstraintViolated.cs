@@ -61,9 +61,9 @@ namespace Kernel.Data
         /// <param name="aObject">объект для проверки на уникальность</param>
         public static void Check(DMObject aObject)
         {
-            DMObject aOther = aObject.FindWithSameKey();
-            if (aOther != null)
-                throw new ObjectListUniqueConstraintViolated(aObject, aOther);
+            DMObject lOther = aObject.FindWithSameKey();
+            if (lOther != null)
+                throw new ObjectListUniqueConstraintViolated(aObject, lOther);
         }
 
     }

@@ -6,25 +6,25 @@ namespace Kernel.Edit
   [AttributeUsage(System.AttributeTargets.Class, AllowMultiple=true)]
   public class HandlerForComponent : System.Attribute
   {
-    private static Dictionary<string, Type> HanderTypes;
+    private static Dictionary<string, Type> HandlerTypes;
 
     public HandlerForComponent(Type aControlType, Type aHandlerType)
     {
-      HanderTypes.Add(aControlType.FullName, aHandlerType);
+      HandlerTypes.Add(aControlType.FullName, aHandlerType);
     }
 
     private static void ReadHandlers()
     {
-      HanderTypes = new Dictionary<string, Type>();
+      HandlerTypes = new Dictionary<string, Type>();
       ReadAttributes.Read(typeof(HandlerForComponent));
     }
 
     public static Type GetHandlerType(Type aControlType)
     {
-      if (HanderTypes == null)
+      if (HandlerTypes == null)
         ReadHandlers();
       Type result;
-      for (Type lContorlType = aControlType; !HanderTypes.TryGetValue(lContorlType.FullName, out result); lContorlType = lContorlType.BaseType);
+      for (Type lControlType = aControlType; !HandlerTypes.TryGetValue(lControlType.FullName, out result); lControlType = lControlType.BaseType);
       return result;
     }
   }

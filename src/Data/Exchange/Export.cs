@@ -183,8 +183,8 @@ namespace Kernel.Data.Exchange
 			}
 			else
 			{
-				int progress1 = fromObjects.Count;
-				for(int i = 0; i < progress1; i++)
+				int count = fromObjects.Count;
+				for(int i = 0; i < count; i++)
 					if (fromObjects[i].Descriptor == aRS.Entity_1)
 					{
 						DMObjectList L = fromObjects[i].Childs(aRS);

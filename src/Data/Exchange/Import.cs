@@ -357,27 +357,27 @@ namespace Kernel.Data.Exchange
 		}
 
 		//Предложение выбора пользователю.
-		private void OfferUserToMatch(DMObject lFrom, List<DMObject> aChallengers, DMObjectList aList)
+		private void OfferUserToMatch(DMObject aFrom, List<DMObject> aChallengers, DMObjectList aList)
 		{
 			bool lProceed = true;
 			
-			DMObject lToMatched = importHandler.MatchObject(lFrom, aChallengers, this, ref lProceed);
+			DMObject lToMatched = importHandler.MatchObject(aFrom, aChallengers, this, ref lProceed);
 			if (!lProceed)
 				throw new IEAbortedException();
 			if (lToMatched != null)
 			{//Объект сопоставлен.
-				MatchObjects(lFrom, lToMatched);
+				MatchObjects(aFrom, lToMatched);
 			}
 			else
 			{//Объект не сопоставлен.
-				CreateCopy(lFrom, aList, true);
+				CreateCopy(aFrom, aList, true);
 			}
 		}
 
-		private List<DMObject> FindVariants(DMObjectList lList)
+		private List<DMObject> FindVariants(DMObjectList aList)
 		{
 			List<DMObject> lVariants = new List<DMObject>();
-			foreach (DMObject lItem in lList)
+			foreach (DMObject lItem in aList)
 				if (toObjects.IndexOf(lItem) == -1)
 					lVariants.Add(lItem);
 
@@ -409,7 +409,7 @@ namespace Kernel.Data.Exchange
 			lOperation.toDM.Copying = true;
 
 			//Сохраняем и отключаем контроллер доступа
-			CustomDataAccessController lLastAccsessContoroller = lOperation.toDM.DataAccessController;
+			CustomDataAccessController lLastAccessController = lOperation.toDM.DataAccessController;
 			lOperation.toDM.DataAccessController = null;
 			lOperation.importHandler = aImportHandler;
 			
@@ -443,7 +443,7 @@ namespace Kernel.Data.Exchange
 				//востанавливаем режим ипорта объекта
 				lOperation.toDM.Copying = false;
 				//Восстанавливаем контроллер доступа
-				lOperation.toDM.DataAccessController = lLastAccsessContoroller;
+				lOperation.toDM.DataAccessController = lLastAccessController;
 
 				//Закрываем операцию
 				lOperation.Dispose();
