@@ -32,7 +32,7 @@ namespace Kernel.Action
 					}
 					catch
 					{
-						return new Size(0, 0);
+						return Size.Empty;
 					}
 				}
 				set
@@ -53,7 +53,7 @@ namespace Kernel.Action
 					}
 					catch
 					{
-						return new Point(0, 0);
+						return Point.Empty;
 					}
 				}
 				set

@@ -109,7 +109,7 @@ namespace Kernel.Data
       Dispose();
       DbConnectionStringBuilder lBuilder = new DbConnectionStringBuilder();
       lBuilder.ConnectionString = aConnectionString;
-      if (!lBuilder.ContainsKey("Assembly") | !lBuilder.ContainsKey("Provider"))
+      if (!lBuilder.ContainsKey(CustomProvider.csAssembly) | !lBuilder.ContainsKey(CustomProvider.csProvider))
       {
         //set default OracleDS
         lBuilder.ConnectionString = string.Format(
@@ -117,9 +117,9 @@ namespace Kernel.Data
           Path.GetDirectoryName(Application.ExecutablePath),
           "Server", "UserName");
       }
-      string lAssemblyName = (string)lBuilder["Assembly"];
+      string lAssemblyName = (string)lBuilder[CustomProvider.csAssembly];
       Assembly lAssembly = Assembly.LoadFrom(lAssemblyName);
-      System.Type lType = lAssembly.GetType((string)lBuilder["Provider"]);
+      System.Type lType = lAssembly.GetType((string)lBuilder[CustomProvider.csProvider]);
 
       fDataSource = (CustomProvider)Activator.CreateInstance(lType, new Object[] { this });
       fDataSource.ConnectionString = aConnectionString;

@@ -102,7 +102,7 @@ namespace Kernel.Data
         protected override DMObject GetObject()
         {
             if (fObjectID == -1) return null;
-            return Owner.DataManager.Domains[(int)(fObjectID / 1000) - 1];
+            return Owner.DataManager.Domains[Owner.DataManager.GetDomainIndex(fObjectID)];
         }
     }
 

@@ -465,7 +465,7 @@ namespace Kernel.Edit
       Message lMessage = new Message();
       lMessage.HWnd = this.Handle;
       lMessage.Msg = WM_SETREDRAW; //WM_SETREDRAW signal
-      lMessage.LParam = new IntPtr(0);
+      lMessage.LParam = IntPtr.Zero;
       lMessage.WParam = new IntPtr(value ? 1 : 0);
       WndProc(ref lMessage);
       if (value)
