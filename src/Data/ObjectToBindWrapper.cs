@@ -39,7 +39,7 @@ namespace Kernel.Data
         /// <returns><c>true</c> - установка разрешена.</returns>
         bool Check(DMObject aObject, Kernel.Description.Attribute aAttribute, object aNewValue);
     }
-    #endregion IAttributeCheckBehavior
+    #endregion IAttributeChangingBR
 
     #region ICalculate
     /// <summary>
