@@ -235,7 +235,7 @@ namespace Kernel.Description
                 ctor = RealisationType.GetConstructors()[0]; // Создание конструктора класса
 
                 DynamicMethod dynMethod = new DynamicMethod(
-                    "NewIntance",
+                    "NewInstance",
                     typeof(DMObject), 
                     new Type[] { typeof(DMObjectList) });
 
