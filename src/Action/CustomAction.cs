@@ -191,7 +191,7 @@ namespace Kernel.Action
   {
     public override bool CanApply(object aData)
     {
-      return (aData is DMObjectList) && !((aData as DMObjectList).DataType == Kernel.Description.eDataType.Calculated);
+      return (aData is DMObjectList) && (aData as DMObjectList).DataType != Kernel.Description.eDataType.Calculated;
     }
 
     protected override bool InternalExecute(DataManager aDataManger, object aData)
@@ -218,7 +218,7 @@ namespace Kernel.Action
   {
     public override bool CanApply(object aData)
     {
-      return (aData is DMObject) && !((aData as DMObject).DataType == Kernel.Description.eDataType.Calculated);
+      return (aData is DMObject) && (aData as DMObject).DataType != Kernel.Description.eDataType.Calculated;
     }
 
     private object GroupExecute(object aData)

@@ -13,7 +13,7 @@ namespace Kernel.Action
 	{
 		public override bool CanApply(object aData)
 		{
-			return (aData is DMObject) && !(((DMObject)aData).DataType == Description.eDataType.Calculated);
+			return (aData is DMObject) && ((DMObject)aData).DataType != Description.eDataType.Calculated;
 		}
 
 		protected override bool InternalExecute(DataManager aDataManger, object aData)

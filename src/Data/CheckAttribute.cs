@@ -106,7 +106,7 @@ namespace Kernel.Data
 	public class BoundsCheck : CustomCheck
 	{
 		protected internal BoundsCheck(Check aDescriptor, DMObject aObject, Kernel.Description.Attribute aAttribute) :
-			base(aDescriptor, aObject, aAttribute) {; }
+			base(aDescriptor, aObject, aAttribute) { }
 
 		#region Моя логика
 		private object MinValue

@@ -205,13 +205,13 @@ namespace Kernel.Data
           lObject.ID = (long)GetValue(0, typeof(long));
           foreach (Kernel.Description.Attribute attr in lObject.Descriptor.Attributes)
           {
-            if (!attr.Calculated && !(attr.Column == string.Empty))
+            if (!attr.Calculated && attr.Column != string.Empty)
             {
               if (attr.dsIndex == -1)
               {
                 attr.dsIndex = GetFieldIndex(attr.Column);
               }
-              if (!(attr.IsBinaryData))
+              if (!attr.IsBinaryData)
               {
                 object val = GetValue(attr.dsIndex, attr.ValueType);
                 if (!attr.Mandatoty || val != null)
@@ -227,7 +227,7 @@ namespace Kernel.Data
           }
           foreach (DMLink lLink in lObject.Links)
           {
-            if (!(lLink.Descriptor.Column == string.Empty))
+            if (lLink.Descriptor.Column != string.Empty)
             {
               if (lLink.Descriptor.dsIndex == -1)
               {

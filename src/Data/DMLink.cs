@@ -145,7 +145,7 @@ namespace Kernel.Data
       bool Result = InternalCanBeUsed(aObject);
       DMObject lObject = Owner;
 
-      while ((Result && (lObject != null)))
+      while (Result && lObject != null)
       {
         Result = Result && lObject.CanBeUsed(this, aObject);
 

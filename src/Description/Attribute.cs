@@ -64,7 +64,7 @@ namespace Kernel.Description
 		{
 			//проверка валидности
 			if ((obj == null) || (!(obj is ValueLabelPair)))
-				return false; ;
+				return false;
 			//deep equality check
 
 			return ((this.Value == ((ValueLabelPair)obj).Value) &&

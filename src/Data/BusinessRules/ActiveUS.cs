@@ -16,7 +16,7 @@ namespace Kernel.Data.BusinessRules
 		{
 			if (!(aDataSource is UnitSystem))
 					throw new BRCantBeApliedException(aBusinessRule, aDataSource);
-			return !((aDataSource as DMObject).DataManager.UnitSystem == aDataSource);
+			return (aDataSource as DMObject).DataManager.UnitSystem != aDataSource;
 		}
 	}
 }

@@ -299,10 +299,10 @@ namespace Kernel.Data.Exchange
 								else
 								{//если есть кандидаты то предложить выбор.
 									OfferUserToMatch(lFrom, lCustomVariants, lChallengersList);
-								};
-							};
+								}
+							}
 							continue;
-						};
+						}
 					}
 					//если тип объекта - справочник по умолчанию ищем по ключу
 					if (lFrom.IsDefault)
