@@ -78,12 +78,12 @@ namespace Kernel.Tests
             {
                 lDatabase.Manager.DataSource.SetInfo("Order", new[] { "a", "b" });
                 lDatabase.Manager.DataSource.SetInfo("Order", new[] { "c" });
-                lDatabase.Manager.DataSource.SetInfo("List", new System.Collections.ArrayList { "a" });
+                lDatabase.Manager.DataSource.SetInfo("Map", new Dictionary<string, int> { { "a", 1 } });
                 using (DataManager lOther = lDatabase.Open())
                 {
                     Assert.Equal(new[] { "c" }, lOther.DataSource.GetInfo("Order"));
                     Assert.Null(lOther.DataSource.GetInfo("Missing"));
-                    Assert.Throws<System.Runtime.Serialization.SerializationException>(() => lOther.DataSource.GetInfo("List"));
+                    Assert.Equal(new Dictionary<string, int> { { "a", 1 } }, lOther.DataSource.GetInfo("Map"));
                 }
             }
         }

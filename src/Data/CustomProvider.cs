@@ -5,7 +5,6 @@ using System.Data.Common;
 using Kernel.Description;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -278,7 +277,6 @@ namespace Kernel.Data
     public object GetInfo(string aCode)
     {
       BinaryFormatter lFormatter = new BinaryFormatter();
-      lFormatter.Binder = new InfoBinder();
       MemoryStream lStream = new MemoryStream();
       try
       {
@@ -466,21 +464,6 @@ namespace Kernel.Data
     }
 
     #endregion
-  }
-
-  /// <summary>
-  /// Допускает при чтении хранимых значений только простые типы, строки и их массивы.
-  /// </summary>
-  internal sealed class InfoBinder : SerializationBinder
-  {
-    public override Type BindToType(string assemblyName, string typeName)
-    {
-      Type lType = assemblyName == typeof(string).Assembly.FullName ? typeof(string).Assembly.GetType(typeName) : null;
-      Type lElement = lType != null && lType.IsArray ? lType.GetElementType() : lType;
-      if (lElement != null && (lElement.IsPrimitive || lElement == typeof(string)))
-        return lType;
-      throw new SerializationException(typeName);
-    }
   }
 
   ///<summary>Класс события сообщает информацию о результатах выполнения команды обновления</summary>
